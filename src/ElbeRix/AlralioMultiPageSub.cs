@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AlralioMultiPageSub : MonoBehaviour
+{
+    public void ChangeTo(AlralioMultiPageSub other)
+    {
+        gameObject.SetActive(false);
+        other.gameObject.SetActive(true);
+    }
+}

@@ -1,0 +1,9 @@
+public enum ModalDialogExitCode
+{
+    OK,
+    Yes,
+    No,
+    Close
+}
+
+public delegate void ModalDialogExitCallback();
