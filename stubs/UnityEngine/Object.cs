@@ -64,7 +64,7 @@ namespace UnityEngine
             Engine.Refresh(go);
             foreach (var g in tree)
             {
-                foreach (var c in g.components.ToList())
+                foreach (var c in g.components.Skip(1).ToList())
                 {
                     g.RemoveComponent(c);
                 }

@@ -9,7 +9,9 @@ using UnityEngine.Assertions;
 public class AlralioXmlFile
 {
     public static bool encryption = true;
-    public static string postfix = ".d";
+    private static string _postfix = ".d";
+    // without encryption the files are clear text: saved, found and loaded under clearTextPostfix
+    public static string postfix { get { return encryption ? _postfix : clearTextPostfix; } set { _postfix = value; } }
     public static bool saveClearTextWhenUseEncryption = false;
     public static string clearTextPostfix = ".xml";
 
@@ -379,7 +381,7 @@ public class AlralioXmlLoad
 
     public static XmlDocument LoadFromAsset_DataFiles (string path)
     {
-        return LoadXml(AlralioGlobal.savePath + "/" + path + AlralioXmlFile.clearTextPostfix, string.Empty, false);
+        return LoadXml(AlralioGlobal.dataPath + "/" + path + AlralioXmlFile.clearTextPostfix, string.Empty, false);
     }
 
     public static XmlDocument LoadFromSavePath (string path, string createRootName = "")
