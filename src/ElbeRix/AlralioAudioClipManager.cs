@@ -59,6 +59,7 @@ public class AlralioAudioClipManager_List : AlralioAudioClipManager{
     {
         if(!enumType.IsEnum){
             Debug.LogError("AlralioAudioClipManager_List.LoadFromRes enumType is not Enum");
+            return;
         }
         clipDict = new List<AlralioAudioClip>[Enum.GetNames(enumType).Length];
         for(int i = 0; i < clipDict.Length; i++){
@@ -115,6 +116,7 @@ public class AlralioAudioClipManager_Dict : AlralioAudioClipManager{
     {
         if(!enumType.IsEnum){
             Debug.LogError("AlralioAudioClipManager_Dict.LoadFromRes enumType is not Enum");
+            return;
         }
         clipDict = new Dictionary<int, List<AlralioAudioClip>>();
         foreach (var item in Enum.GetValues(enumType))

@@ -193,7 +193,7 @@ public class AlralioModalDialogManager : MonoBehaviour {
         }
         AlralioModalDialog top = callStack.Last.Value;
 
-        if (id == top.id)
+        if (Equals(id, top.id))
         {
             _Exit(result);
             return true;
