@@ -57,8 +57,6 @@ public class AlralioTextList : MonoBehaviour
          string msg = string.Empty; 
         while (line != null)
         {
-            line.Value.timer -= Time.deltaTime;
-
             if (line.Value.colorful)
             {
                 msg += "<color=#" + ColorToHexStr(line.Value.color) + ">" + line.Value.text + "</color>" + '\n';
