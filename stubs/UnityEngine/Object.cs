@@ -55,13 +55,12 @@ namespace UnityEngine
                 ((Component)o).gameObject.RemoveComponent((Component)o);
                 return;
             }
-            go.transform.SetParent(null);
             var tree = go.Tree().ToList();
             foreach (var g in tree)
             {
                 g.destroyed = true;
             }
-            Engine.Refresh(go);
+            go.transform.SetParent(null);
             foreach (var g in tree)
             {
                 foreach (var c in g.components.Skip(1).ToList())
@@ -95,8 +94,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
         private bool _activeSelf = true;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -259,8 +256,6 @@ namespace UnityEngine
             get { return _enabled; }
             set { _enabled = value; Engine.Refresh(gameObject, this); }
         }
-
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -342,11 +337,7 @@ namespace UnityEngine
             set { _eulerAngles = new Vector3(Mathf.Repeat(value.x, 360), Mathf.Repeat(value.y, 360), Mathf.Repeat(value.z, 360)); }
         }
 
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value); }
-        }
+        public Transform parent { get { return _parent; } }
 
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }

@@ -113,13 +113,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public readonly List<AudioClip> played = new List<AudioClip>();
-        public readonly List<float> volumes = new List<float>();
 
         public void PlayOneShot(AudioClip clip, float volume = 1)
         {
             Console.WriteLine("[AudioSource] " + name + " plays " + clip.name + " at " + volume);
             played.Add(clip);
-            volumes.Add(volume);
         }
     }
 

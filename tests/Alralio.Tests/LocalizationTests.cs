@@ -56,6 +56,7 @@ public class LocalizationTests
         Assert.Equal("Hello", AlralioLocalization.Get("Hello"));
         Assert.Equal("Fight!", AlralioLocalization.GetScene("Battle", "Start"));
         AlralioLocalization.sceneName = "Battle";
+        Assert.Equal("Fight!", AlralioLocalization.GetScene("Start"));
         Assert.Equal("Turn 3", AlralioLocalization.FormatScene("Turn", 3));
         Assert.Equal("Max 9", AlralioLocalization.FormatCore("Rules", "Max", 9));
         Assert.Equal("<b>Won</b> <color=red>!</color>", AlralioLocalization.Get(AlralioLocalization.UseDefineStart, "Battle", "Win"));
