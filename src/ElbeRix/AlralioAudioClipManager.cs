@@ -29,7 +29,7 @@ public abstract class AlralioAudioClipManager{
 
 }
 public class AlralioAudioClipManager_List : AlralioAudioClipManager{
-    static List<AlralioAudioClip>[] clipDict;
+    List<AlralioAudioClip>[] clipDict;
     public AlralioAudioClipManager_List()
     {
 
@@ -79,7 +79,7 @@ public class AlralioAudioClipManager_List : AlralioAudioClipManager{
     }
 }
 public class AlralioAudioClipManager_Dict : AlralioAudioClipManager{
-    static Dictionary<int,List<AlralioAudioClip>> clipDict;
+    Dictionary<int,List<AlralioAudioClip>> clipDict;
     public AlralioAudioClipManager_Dict()
     {
         

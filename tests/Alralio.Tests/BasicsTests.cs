@@ -127,6 +127,10 @@ public class BasicsTests
 
         var show = Scene.Make("Show").AddComponent<AlralioErrorLogShow>();
         Assert.EndsWith(show.GetComponent<Text>().text, file);
+        File.WriteAllText(Application.persistentDataPath + "/error.log", new string('a', 5133) + new string('b', 20000));
+        show.gameObject.SetActive(false);
+        show.gameObject.SetActive(true);
+        Assert.Equal(new string('b', 20000), show.GetComponent<Text>().text);
         show.Clear();
         Assert.False(File.Exists(Application.persistentDataPath + "/error.log"));
         Assert.Equal("No Error Log", show.GetComponent<Text>().text);

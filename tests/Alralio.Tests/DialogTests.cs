@@ -71,6 +71,14 @@ public class DialogTests
         Assert.Equal(new[] { "hide A", "yes A" }, hidden);
         Assert.False(AlralioModalDialogManager.inModel || AlralioGlobal.pause);
         Assert.Equal(1, Time.timeScale);
+
+        // a dialog shown from another's exit callback restores the time scale when it closes
+        Time.timeScale = 0.5f;
+        AlralioModalDialogManager.Show("A").SetExitCallback(ModalDialogExitCode.Yes, () => AlralioModalDialogManager.Show("B"));
+        AlralioModalDialogManager.Exit(ModalDialogExitCode.Yes);
+        Assert.True(AlralioModalDialogManager.IsInShown("B") && AlralioGlobal.pause);
+        Assert.True(AlralioModalDialogManager.Exit("B", ModalDialogExitCode.OK));
+        Assert.Equal(0.5f, Time.timeScale);
     }
 
     [Fact]
@@ -212,9 +220,15 @@ public class DialogTests
         {
             File.WriteAllText(dir + f, "");
         }
+        Directory.CreateDirectory(dir + "../Menu");
+        File.WriteAllText(dir + "../Menu/Close_100.wav", "");
         try
         {
-            foreach (var manager in new[] { AlralioAudioClipManager.CreateListManager("Sfx", typeof(Sfx)), AlralioAudioClipManager.CreateDictManager("Sfx", typeof(Sfx)) })
+            var managers = new[] { AlralioAudioClipManager.CreateListManager("Sfx", typeof(Sfx)), AlralioAudioClipManager.CreateDictManager("Sfx", typeof(Sfx)) };
+            // a second set of each kind keeps its own table
+            AlralioAudioClipManager.CreateListManager("Menu", typeof(Sfx));
+            AlralioAudioClipManager.CreateDictManager("Menu", typeof(Sfx));
+            foreach (var manager in managers)
             {
                 var clicks = Enumerable.Range(0, 40).Select(i => manager.GetClip(Sfx.Click)).Select(c => c.clip.name + " " + c.volume).Distinct().OrderBy(s => s);
                 Assert.Equal(new[] { "Click_50 0.5", "click_80 0.8" }, clicks);

@@ -13,7 +13,7 @@ class AlralioErrorLogShow : MonoBehaviour
 
 				string log = logRead.ReadToEnd();
 				if(log.Length > 20000)
-				log = log.Substring(20000);
+				log = log.Substring(log.Length - 20000);
 				GetComponent<Text>().text = log;
 				logRead.Close();
 		}else{

@@ -214,17 +214,16 @@ public class AlralioModalDialogManager : MonoBehaviour {
 
 		top.gameObject.SetActive(false);
 		top.transform.SetParent(panelPrefab.transform);
+		if (callStack.Count == 0) 
+		{
+			_Leave ();
+		}
 		ModalDialogExitCallback callback;
 
 		if (top.callDict != null && top.callDict.TryGetValue (result, out callback)) {
 			if (callback != null) {
 				callback ();
 			}
-		}
-
-		if (callStack.Count == 0) 
-		{
-			_Leave ();
 		}
 	}
 
