@@ -144,7 +144,7 @@ public class AlralioLocalization
                 {
                 }
             }
-            Debug.LogWarning(string.Format("<{0}><{1}><{2}> lang dict no found", m_LangFile[langFileId], type, name));
+            Debug.LogWarning(string.Format("<{0}><{1}><{2}> lang dict no found", m_LangFile.ElementAtOrDefault(langFileId), type, name));
             return string.Format("%{0}-{1}-{2}%", langFileId, type, name);
         }
     }
@@ -344,10 +344,10 @@ public class AlralioLocalization
                 var path = "Data/Lang/"+_langDirName+"/" + m_LangFile[i];
                 loadFileTag = path;
                 var doc = AlralioXmlLoad.LoadFromAsset(path);
+                var typesDict = new Dictionary<string, Dictionary<string, string>>();
+                m_LangDicts.Add(typesDict);
                 if (doc != null)
                 {
-                    var typesDict = new Dictionary<string, Dictionary<string, string>>();
-                    m_LangDicts.Add(typesDict);
                     XmlElement root = doc.SelectSingleNode("/Lang") as XmlElement;
                     foreach (XmlNode type in root.ChildNodes)
                     {
@@ -358,7 +358,10 @@ public class AlralioLocalization
 
                         loadTypeTag = type.Name;
 
-                        typesDict.Add(type.Name, new Dictionary<string, string>());
+                        if (!typesDict.ContainsKey(type.Name))
+                        {
+                            typesDict.Add(type.Name, new Dictionary<string, string>());
+                        }
                         bool _lineTrim = AlralioXmlUtils.ReadAttrBool((XmlElement)type, "lineTrim", false);
                         bool _hyper = AlralioXmlUtils.ReadAttrBool((XmlElement)type, "hyper", false);
                         bool _rich = AlralioXmlUtils.ReadAttrBool((XmlElement)type, "rich", false);

@@ -179,30 +179,38 @@ namespace UnityEngine
         }
     }
 
-    // Only file:// URLs can be read here: they are read at once; anything else ends with an error.
-    public class WWW
+    // Only file:// URLs can be read here, in the background as a download runs, taking at least 20 ms;
+    // isDone turns true when it ends. Anything else ends with an error. Dispose has nothing to release.
+    public class WWW : IDisposable
     {
-        public bool isDone { get; private set; }
+        private volatile bool done;
+        public bool isDone { get { return done; } }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
 
         public WWW(string url)
         {
-            try
+            System.Threading.Tasks.Task.Run(() =>
             {
-                if (!url.StartsWith("file://"))
+                System.Threading.Thread.Sleep(20);
+                try
                 {
-                    throw new IOException("no network here: " + url);
+                    if (!url.StartsWith("file://"))
+                    {
+                        throw new IOException("no network here: " + url);
+                    }
+                    bytes = File.ReadAllBytes(new Uri(url).LocalPath);
                 }
-                bytes = File.ReadAllBytes(new Uri(url).LocalPath);
-            }
-            catch (Exception e)
-            {
-                bytes = new byte[0];
-                error = e.Message;
-            }
-            isDone = true;
+                catch (Exception e)
+                {
+                    bytes = new byte[0];
+                    error = e.Message;
+                }
+                done = true;
+            });
         }
+
+        public void Dispose() { }
     }
 
     public class WaitForEndOfFrame { }

@@ -110,11 +110,12 @@ public class DialogTests
         button.GetComponent<Button>().onClick.Invoke();
         Assert.False(AlralioModalDialogManager.inModel);
         AlralioModalDialogManager.Show("A").DisableSound();
-        block.OnPointerEnter(new PointerEventData(null));
+        block.OnPointerClick(new PointerEventData(null));
         AlralioModalDialogManager.Show("A");
-        block.OnPointerEnter(new PointerEventData(null));
+        block.OnPointerClick(new PointerEventData(null));
         Assert.False(AlralioModalDialogManager.inModel);
         Assert.Equal("CLOSE,NO", Played());
+        Assert.False(block is IPointerEnterHandler);
     }
 
     // J9: a Yes/No message box with localized labels; Yes calls back and closes it.

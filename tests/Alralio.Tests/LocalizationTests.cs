@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One Init per process: the shipped UI table, the tests' own Common, Core and Scene, and TestLang as a user-defined file.
+// One Init per process: the shipped UI table, the tests' own Common, Core and Scene, and user-defined TestLang, Missing (no file) and More.
 static class Lang
 {
     static readonly string shipped = AppContext.BaseDirectory + "Resources/Data/Lang/ChineseSimplified/";
@@ -18,15 +18,16 @@ static class Lang
         Directory.CreateDirectory(dir);
         File.Copy(shipped + "UI.xml", dir + "UI.xml");
         File.WriteAllText(dir + "Common.xml", "<Lang><Default><Hello>Hello</Hello><Gold>{0} gold</Gold></Default>"
-            + "<Shop><Title>Shop</Title><Price>{price:N0} for {who} at {rate:F2}</Price><Ref>@Hello@, @Shop.Title@, @TestLang.Battle.Win@</Ref></Shop></Lang>");
+            + "<Shop><Title>Shop</Title><Price>{price:N0} for {who} at {rate:F2}</Price><Ref>@Hello@, @Shop.Title@, @TestLang.Battle.Win@</Ref><Bad>@Nope.X.Y@</Bad></Shop></Lang>");
         File.WriteAllText(dir + "Core.xml", "<Lang><Rules><Max>Max {0}</Max></Rules></Lang>");
         File.WriteAllText(dir + "Scene.xml", "<Lang><Battle><Start>Fight!</Start><Turn>Turn {0}</Turn></Battle><Default><Back>Back</Back></Default></Lang>");
         File.WriteAllText(dir + "TestLang.xml", "<Lang><Battle rich=\"true\"><Win>  [b]Won[/b] [c=red]![/c] </Win></Battle>"
             + "<Story hyper=\"1\" lineTrim=\"true\"><Intro>[cp]Hi[/cp][n]   there</Intro></Story>"
             + "<Plain><Bold rich=\"yes\">[i]x[/i][s=20]y[/s]</Bold><Link hyper=\"on\">[ck]k[/ck]</Link><Lines lineTrim=\"1\">a\n   b</Lines></Plain></Lang>");
+        File.WriteAllText(dir + "More.xml", "<Lang><X><Y>more</Y></X></Lang>");
         string old = Application.dataPath;
         Application.dataPath = root;
-        AlralioLocalization.Init(new[] { "TestLang" });
+        AlralioLocalization.Init(new[] { "TestLang", "Missing", "More" });
         Application.dataPath = old;
     }
 
@@ -81,6 +82,9 @@ public class LocalizationTests
         Assert.Equal("%0-Default-Nope%", AlralioLocalization.Format("Nope", 1));
         Assert.Equal(string.Empty, AlralioLocalization.GetEmptyIfNull(AlralioLocalization.Scene, "Battle", "Back"));
         Assert.Equal("Fight!", AlralioLocalization.GetEmptyIfNull(AlralioLocalization.Scene, "Battle", "Start"));
+        // a missing table keeps the later tables' places; a reference into an unknown table is marked
+        Assert.Equal("more", AlralioLocalization.Get(AlralioLocalization.UseDefineStart + 2, "X", "Y"));
+        Assert.Equal("%-1-X-Y%", AlralioLocalization.Get("Shop", "Bad"));
     }
 
     [Fact]

@@ -24,6 +24,14 @@ public class HeroDict : AlralioXmlDictionary_Item<Hero>
 {
 }
 
+public class Bag
+{
+    public AlralioXmlDictionary_ContentInt ints;
+    public AlralioXmlDictionary_Content texts;
+    public HeroDict heroes;
+    public string after;
+}
+
 [Flags]
 public enum Element { None = 0, Fire = 1, Ice = 2, Wind = 4 }
 
@@ -130,6 +138,9 @@ public class XmlTests : IDisposable
 
         Assert.Null(AlralioXmlLoad.LoadFromAsset("Levels/none"));
         Assert.Contains("Error: Resources: Levels/none not found ", Scene.log);
+        // streaming assets behind a URL are read once downloaded
+        Application.dataPath = "file://" + root + "/game";
+        Assert.Equal("c", AlralioXmlLoad.LoadFromAsset_StreamingAssets("Levels/c").DocumentElement.GetAttribute("n"));
     }
 
     // J3: a typed object saved and loaded in the save and data paths, either encryption setting.
@@ -184,6 +195,10 @@ public class XmlTests : IDisposable
         var back = Back<HeroDict>(xml.Replace("<Item name=\"bob\"", "<Item level=\"1\" /><Item name=\"bob\""));
         Assert.Equal(new[] { "ann", "bob" }, back.Keys);
         Assert.Equal(5, back["bob"].level);
+
+        // as members, each ends at its own end tag, an empty one too
+        var bag = Back<Bag>(Xml(new Bag { ints = ints, texts = new AlralioXmlDictionary_Content(), heroes = heroes, after = "end" }));
+        Assert.Equal(new object[] { ints, 0, 2, "end" }, new object[] { bag.ints, bag.texts.Count, bag.heroes.Count, bag.after });
     }
 
     static string Xml<T>(T value)
@@ -216,6 +231,10 @@ public class XmlTests : IDisposable
         Assert.False(AlralioXmlUtils.ReadAttrBool(e, "off", true));
         Assert.True(AlralioXmlUtils.ReadAttrBool(e, "num"));
         Assert.Equal(1.5f, AlralioXmlUtils.ReadAttrFloat(e, "f"));
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        Assert.Equal(1.5f, AlralioXmlUtils.ReadAttrFloat(e, "f"));
+        System.Globalization.CultureInfo.CurrentCulture = culture;
         Assert.Equal("x", AlralioXmlUtils.ReadAttrStr(e, "s"));
         Assert.Equal(new[] { "a", "b" }, AlralioXmlUtils.ReadAttrStrList(e, "list"));
         Assert.Null(AlralioXmlUtils.ReadAttrStrList(e, "blank"));

@@ -45,7 +45,12 @@ public class AlralioXmlDictionary_Content : Dictionary<string, string>, IXmlSeri
 
     public void ReadXml(XmlReader reader)
     {
+        bool isEmpty = reader.IsEmptyElement;
         reader.Read();
+        if (isEmpty)
+        {
+            return;
+        }
 
         while (true)
         {
@@ -57,6 +62,7 @@ public class AlralioXmlDictionary_Content : Dictionary<string, string>, IXmlSeri
             }
             else if (reader.NodeType == XmlNodeType.EndElement)
             {
+                reader.Read();
                 break;
             }
             else
@@ -92,7 +98,12 @@ public class AlralioXmlDictionary_ContentInt : Dictionary<string, int>, IXmlSeri
 
     public void ReadXml(XmlReader reader)
     {
+        bool isEmpty = reader.IsEmptyElement;
         reader.Read();
+        if (isEmpty)
+        {
+            return;
+        }
 
         while (true)
         {
@@ -101,6 +112,11 @@ public class AlralioXmlDictionary_ContentInt : Dictionary<string, int>, IXmlSeri
                 string name = reader.LocalName;
                 string value = reader.ReadElementContentAsString();
                 this.Add(name, value == string.Empty ? 0 : int.Parse(value));
+            }
+            else if (reader.NodeType == XmlNodeType.EndElement)
+            {
+                reader.Read();
+                break;
             }
             else
             {
@@ -137,7 +153,12 @@ public class AlralioXmlDictionary_Item<TValue> : Dictionary<string, TValue>, IXm
 
     public void ReadXml(XmlReader reader)
     {
+        bool isEmpty = reader.IsEmptyElement;
         reader.Read();
+        if (isEmpty)
+        {
+            return;
+        }
 
         while (true)
         {
@@ -167,6 +188,7 @@ public class AlralioXmlDictionary_Item<TValue> : Dictionary<string, TValue>, IXm
             // break the while-loop to compatible some error conditions
             if (reader.NodeType == XmlNodeType.EndElement)
             {
+                reader.Read();
                 break;
             }
             else

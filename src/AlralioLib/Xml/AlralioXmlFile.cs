@@ -240,6 +240,7 @@ public class AlralioXmlLoad
         {
             Debug.Log("Load Xml WWW is not done: " + www.error);
         }
+        www.Dispose();
     }
 
     private static XmlDocument LoadXmlFromWWW(string fullPath)
@@ -251,6 +252,11 @@ public class AlralioXmlLoad
         IEnumerator enu = _LoadXMLFromWWW(fullPath, doc);
         while(enu.MoveNext())
         {
+            WWW www = enu.Current as WWW;
+            while (www != null && !www.isDone)
+            {
+                System.Threading.Thread.Sleep(1);
+            }
             --maxCount;
             if (maxCount < 0)
             {
@@ -258,7 +264,7 @@ public class AlralioXmlLoad
                 return null;
             }
         }
-        return doc;
+        return doc.DocumentElement == null ? null : doc;
     }
 
     private static void SaveXml(XmlDocument doc, string fullFilePath, bool encryption)

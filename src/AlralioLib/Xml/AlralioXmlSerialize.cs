@@ -9,7 +9,7 @@ public class AlralioXmlSerialize
 	{
         if (!encryption)
         { 
-	  		StreamWriter sw = new StreamWriter (fullFileName, false, System.Text.Encoding.GetEncoding ("utf-8"));
+	  		using StreamWriter sw = new StreamWriter (fullFileName, false, System.Text.Encoding.GetEncoding ("utf-8"));
 
 	  		XmlSerializer xz = new XmlSerializer(typeof(T));
             XmlSerializerNamespaces namespaces = new XmlSerializerNamespaces();
@@ -52,7 +52,7 @@ public class AlralioXmlSerialize
             try
             {
                 string n = fullFileName;
-                StreamReader sr = new StreamReader(n, System.Text.Encoding.GetEncoding("utf-8"));
+                using StreamReader sr = new StreamReader(n, System.Text.Encoding.GetEncoding("utf-8"));
 
                 XmlSerializer xz = new XmlSerializer(typeof(T));
                 T data = (T)xz.Deserialize(sr);

@@ -72,7 +72,7 @@ public class AlralioXmlUtils
     {
         if (e != null && e.HasAttribute(name))
         {
-            return float.Parse(e.GetAttribute(name));
+            return float.Parse(e.GetAttribute(name), System.Globalization.CultureInfo.InvariantCulture);
         }
         return defaultValue;
     }

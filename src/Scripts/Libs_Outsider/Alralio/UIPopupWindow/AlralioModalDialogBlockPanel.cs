@@ -4,13 +4,13 @@ using UnityEngine.EventSystems;
 
 
 [RequireComponent(typeof(Image))]
-public class AlralioModalDialogBlockPanel : MonoBehaviour, IPointerEnterHandler
+public class AlralioModalDialogBlockPanel : MonoBehaviour, IPointerClickHandler
 {
 	public ModalDialogExitCode mb;
 
     bool disableSound;
     
-    public void OnPointerEnter(PointerEventData eventData)
+    public void OnPointerClick(PointerEventData eventData)
 	{
         if(!disableSound)
         {

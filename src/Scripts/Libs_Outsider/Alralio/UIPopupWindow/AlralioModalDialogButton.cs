@@ -8,6 +8,8 @@ public class AlralioModalDialogButton : MonoBehaviour
 	public ModalDialogExitCode mb;
     public System.Enum clickAudio;
 
+    bool disableSound;
+
     void Awake()
 	{
         GetComponent<Button>().onClick.AddListener(OnClicked);
@@ -32,11 +34,20 @@ public class AlralioModalDialogButton : MonoBehaviour
     void OnDisable()
     {
         _Set();
+        disableSound = false;
+    }
+
+    public void MC_DisableSound()
+    {
+        disableSound = true;
     }
     
     void OnClicked()
 	{
-        AlralioUISoundPlayer.Play(clickAudio);
+        if (!disableSound)
+        {
+            AlralioUISoundPlayer.Play(clickAudio);
+        }
 
 		AlralioModalDialogManager.Exit (mb);
 	}

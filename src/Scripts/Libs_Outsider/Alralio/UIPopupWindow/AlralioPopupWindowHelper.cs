@@ -67,6 +67,7 @@ public class AlralioPopupWindowHelper : MonoBehaviour {
 			{
 				_instance = AlralioModalDialogManager.instance.gameObject.AddComponent<AlralioPopupWindowHelper> ();
 			}
+			return;
 		}
 		GameObject go = GameObject.Find("/AlralioPopupWindowHelper");
 
