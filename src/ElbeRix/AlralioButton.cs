@@ -89,11 +89,11 @@ public class AlralioButton : MonoBehaviour
     {
         if (clickAudio == null)
         {
-            clickAudio = AlralioUISoundPlayer.GetAudioType(1);
+            clickAudio = AlralioUISoundPlayer.GetAudioType(AlralioUISoundId.Click);
         }
         if (errorAudio == null)
         {
-            errorAudio = AlralioUISoundPlayer.GetAudioType(2);
+            errorAudio = AlralioUISoundPlayer.GetAudioType(AlralioUISoundId.Error);
         }
     }
 

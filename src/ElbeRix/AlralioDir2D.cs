@@ -15,7 +15,7 @@ public class AlralioDir2D
     public static bool IsSameDir(Vector3 dir1, Vector3 dir2)
     {
         dir1.z = dir2.z = 0;
-        if (Vector3.Angle(dir1, dir2) < 0.001f)
+        if (Vector3.Angle(dir1, dir2) < AlralioMath.angleDiffThresHold)
         {
             return true;
         }
@@ -36,7 +36,7 @@ public class AlralioDir2D
     public static bool IsSameDir(Vector3 dir, float a)
     {
         float dirA = DirToAngle(dir);
-        if (Mathf.Abs(a - dirA) < 0.001f)
+        if (Mathf.Abs(a - dirA) < AlralioMath.angleDiffThresHold)
         {
             return true;
         }
@@ -106,7 +106,7 @@ public class AlralioDir2D
 	public static bool RotateToDir(Vector2 dstDir, ref float angle, float rotateSpeed)
 	{
 		float dstAngle = AlralioDir2D.DirToAngle(dstDir);
-		if (Mathf.Abs(Mathf.DeltaAngle(angle, dstAngle)) < 0.001f)
+		if (Mathf.Abs(Mathf.DeltaAngle(angle, dstAngle)) < AlralioMath.angleDiffThresHold)
 		{
 			return true;
 		}
@@ -118,7 +118,7 @@ public class AlralioDir2D
     {
         float dstAngle = AlralioDir2D.DirToAngle(dstDir);
         t.eulerAngles = new Vector3(0f, 0f, Mathf.MoveTowardsAngle(t.eulerAngles.z, dstAngle, rotateSpeed * Time.deltaTime));
-        if (Mathf.Abs(Mathf.DeltaAngle(t.eulerAngles.z, dstAngle)) < 0.001f)
+        if (Mathf.Abs(Mathf.DeltaAngle(t.eulerAngles.z, dstAngle)) < AlralioMath.angleDiffThresHold)
         {
             return true;
         }
@@ -131,7 +131,7 @@ public class AlralioDir2D
 		float toA = t.eulerAngles.z;
         toA = Mathf.MoveTowardsAngle(toA, fromA, rotateSpeed * Time.deltaTime);
         t.eulerAngles = new Vector3(0f, 0f, toA);
-		if (Mathf.Abs(Mathf.DeltaAngle(toA, fromA)) < 0.0001f)
+		if (Mathf.Abs(Mathf.DeltaAngle(toA, fromA)) < AlralioMath.floatDiffThresHold)
         {
             return true;
         }
@@ -145,7 +145,7 @@ public class AlralioDir2D
         var rad = Mathf.MoveTowardsAngle(curAngle, dstAngle, rotateSpeed * Time.deltaTime);
         leftOrRight = Mathf.DeltaAngle(curAngle, dstAngle) > 0;
         t.eulerAngles = new Vector3(0f, 0f, rad);
-        if (Mathf.Abs(Mathf.DeltaAngle(rad, dstAngle)) < 0.001f)
+        if (Mathf.Abs(Mathf.DeltaAngle(rad, dstAngle)) < AlralioMath.angleDiffThresHold)
         {
             return true;
         }
