@@ -41,7 +41,6 @@ public class AlralioMsgScrollSimple : MonoBehaviour
         {
             textMsg = GetComponent<Text>();
         }
-        RectTransform rt = GetComponent<RectTransform>();
         show = GetComponent<RectTransform>().anchoredPosition.x;
         hideStart = -GetComponent<RectTransform>().sizeDelta.x;
         hideEnd = GetComponent<RectTransform>().sizeDelta.x;
@@ -100,7 +99,7 @@ public class AlralioMsgScrollSimple : MonoBehaviour
         
         if (textMsg.text == msg && value > animTime && value < duration - animTime)
         {
-            iTween.Stop(gameObject as GameObject);
+            iTween.Stop(gameObject);
             iTween.ValueTo(gameObject, iTween.Hash("from", animTime, "to", duration, "time", duration, "ignoretimescale", true, "onupdate", "_OnUpdate", "oncomplete", "_OnComplete"));
             return;
         }
@@ -124,14 +123,14 @@ public class AlralioMsgScrollSimple : MonoBehaviour
         }
         textMsg.text = msg;
         GetComponent<RectTransform>().anchoredPosition = new Vector2(hideStart, GetComponent<RectTransform>().anchoredPosition.y);
-        iTween.Stop(gameObject as GameObject);
+        iTween.Stop(gameObject);
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", duration, "time", duration, "ignoretimescale", true, "onupdate", "_OnUpdate", "oncomplete", "_OnComplete"));
         return;
     }
 
     void Hide()
     {
-        iTween.Stop(gameObject as GameObject);
+        iTween.Stop(gameObject);
         iTween.ValueTo(gameObject, iTween.Hash("from", duration - animTime, "to", duration, "time", animTime, "onupdate", "_OnUpdate", "ignoretimescale", true, "oncomplete", "_OnComplete"));
     }
 }

@@ -59,7 +59,7 @@ public class AlralioMsgScrollText : MonoBehaviour
         value = 0;
         textMsg.text = msg;
         GetComponent<RectTransform>().anchoredPosition = new Vector2(hideStart, GetComponent<RectTransform>().anchoredPosition.y);
-        iTween.Stop(gameObject as GameObject);
+        iTween.Stop(gameObject);
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", duration, "time", duration, "onupdate", "_OnUpdate", "oncomplete", "_OnComplete"));
     }
 }

@@ -35,7 +35,7 @@ abstract public class AlralioPageGridView : MonoBehaviour
         _init = true;
         for (int i = 0; i < itemCountPerPage; ++i)
         {
-            GameObject item = Instantiate(itemButtonType) as GameObject;
+            GameObject item = Instantiate(itemButtonType);
             item.transform.SetParent(viewContent[0]);
             item.transform.localScale = Vector3.one;
             OnGridFrameInit(item);
@@ -43,7 +43,7 @@ abstract public class AlralioPageGridView : MonoBehaviour
         }
         for (int i = 0; i < itemCountPerPage; ++i)
         {
-            GameObject item = Instantiate(itemButtonType) as GameObject;
+            GameObject item = Instantiate(itemButtonType);
             item.transform.SetParent(viewContent[1]);
             item.transform.localScale = Vector3.one;
             OnGridFrameInit(item);
@@ -55,13 +55,13 @@ abstract public class AlralioPageGridView : MonoBehaviour
     {
         while (itemCountPerPage < countPerSize)
         {
-            var item = Instantiate(itemButtonType) as GameObject;
+            var item = Instantiate(itemButtonType);
             item.transform.SetParent(viewContent[0]);
             item.transform.localScale = Vector3.one;
             OnGridFrameInit(item);
             OnGridFrameDisable(item);
 
-            item = Instantiate(itemButtonType) as GameObject;
+            item = Instantiate(itemButtonType);
             item.transform.SetParent(viewContent[1]);
             item.transform.localScale = Vector3.one;
             OnGridFrameInit(item);

@@ -64,7 +64,7 @@ public class AlralioPopupFixWidthWindow : MonoBehaviour
         rt.sizeDelta = new Vector2(rtMsg.sizeDelta.x + 100, rtMsg.sizeDelta.y + 60);
         _ClampToWindow();
         enableClose = false;
-        iTween.Stop(gameObject as GameObject);
+        iTween.Stop(gameObject);
         iTween.ValueTo(gameObject, iTween.Hash("from", 0f, "to", 1.0f, "time", 0.25f, "ignoretimescale", true, "onupdate", "_OnUpdate", "oncomplete", "_EnableClose"));
     }
 

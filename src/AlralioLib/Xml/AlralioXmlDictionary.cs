@@ -210,8 +210,7 @@ public class AlralioXmlDictionary_Item<TValue> : Dictionary<string, TValue>, IXm
 
         foreach (var item in this)
         {
-            System.Type type = typeof(TValue);
-            XmlSerializer xe = new XmlSerializer(type);
+            XmlSerializer xe = new XmlSerializer(typeof(TValue));
             xe.Serialize(writer, item.Value, ns);
         }
     }

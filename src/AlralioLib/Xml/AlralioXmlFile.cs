@@ -273,7 +273,7 @@ public class AlralioXmlLoad
         {
             MemoryStream ms = new MemoryStream();
             doc.Save(ms);
-            var data = AlralioXmlFile.Encryption(ms.GetBuffer());
+            AlralioXmlFile.Encryption(ms.GetBuffer());
             ms.Seek(0, SeekOrigin.Begin);
 
             FileStream fs = new FileStream(fullFilePath, FileMode.Create);
@@ -381,7 +381,6 @@ public class AlralioXmlLoad
             Debug.LogError("Resources: " + path + " not found ");
             return null;
         }
-        MemoryStream ms = new MemoryStream(t.bytes);
         return LoadXml(t.bytes, string.Empty, false);
     }
 

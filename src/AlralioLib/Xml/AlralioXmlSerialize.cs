@@ -29,7 +29,7 @@ public class AlralioXmlSerialize
                 namespaces.Add(string.Empty, string.Empty);
 
                 xz.Serialize(sw, data, namespaces);
-                var data2 = AlralioXmlFile.Encryption(memory.GetBuffer());
+                AlralioXmlFile.Encryption(memory.GetBuffer());
                 memory.Seek(0, SeekOrigin.Begin);
 
                 var fs = new FileStream(fullFileName, FileMode.Create);
@@ -51,8 +51,7 @@ public class AlralioXmlSerialize
         {
             try
             {
-                string n = fullFileName;
-                using StreamReader sr = new StreamReader(n, System.Text.Encoding.GetEncoding("utf-8"));
+                using StreamReader sr = new StreamReader(fullFileName, System.Text.Encoding.GetEncoding("utf-8"));
 
                 XmlSerializer xz = new XmlSerializer(typeof(T));
                 T data = (T)xz.Deserialize(sr);

@@ -32,8 +32,7 @@ public class AlralioXmlUtils
                 result = result | v;
 
             }
-            T rv1 = (T)Enum.ToObject(typeof(T), result);
-            return rv1;
+            return (T)Enum.ToObject(typeof(T), result);
         }
         return defaultValue;
     }

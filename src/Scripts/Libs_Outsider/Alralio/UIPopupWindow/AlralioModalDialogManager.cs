@@ -135,7 +135,7 @@ public class AlralioModalDialogManager : MonoBehaviour {
 				return null;
 			}
 
-			msgBox = GameObject.Instantiate (msgBoxPrefab) as GameObject;
+			msgBox = GameObject.Instantiate (msgBoxPrefab);
 			msgBox.name = msgBoxName;
 			msgBox.SetActive(true);
 			msgBox.transform.SetParent(transform);

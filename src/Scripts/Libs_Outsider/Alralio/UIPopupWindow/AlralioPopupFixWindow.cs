@@ -76,7 +76,6 @@ public class AlralioPopupFixWindow : MonoBehaviour {
 		Vector2 localPosition;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(transform.parent.GetComponent<RectTransform>(), position, null, out localPosition);
 
-		RectTransform rtCanvas = transform.parent.GetComponent<RectTransform>();
 		RectTransform rt = GetComponent<RectTransform>();
 		rt.localPosition = localPosition;
 		_ClampToWindow();
