@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class AlralioDir2D
 {
-    public static Vector2 AngleToDir(float angel)
+    public static Vector2 AngleToDir(float angle)
     {
-        return new Vector3((-Mathf.Sin(angel * Mathf.Deg2Rad)), Mathf.Cos(angel * Mathf.Deg2Rad), 0);
+        return new Vector3((-Mathf.Sin(angle * Mathf.Deg2Rad)), Mathf.Cos(angle * Mathf.Deg2Rad), 0);
     }
 
     public static float DirToAngle(Vector3 dir)
@@ -127,11 +127,10 @@ public class AlralioDir2D
 
     public static bool RotateToDir(float dstAngle, Transform t, float rotateSpeed)
     {
-		float fromA = dstAngle;
-		float toA = t.eulerAngles.z;
-        toA = Mathf.MoveTowardsAngle(toA, fromA, rotateSpeed * Time.deltaTime);
-        t.eulerAngles = new Vector3(0f, 0f, toA);
-		if (Mathf.Abs(Mathf.DeltaAngle(toA, fromA)) < AlralioMath.floatDiffThresHold)
+		float angle = t.eulerAngles.z;
+        angle = Mathf.MoveTowardsAngle(angle, dstAngle, rotateSpeed * Time.deltaTime);
+        t.eulerAngles = new Vector3(0f, 0f, angle);
+		if (Mathf.Abs(Mathf.DeltaAngle(angle, dstAngle)) < AlralioMath.floatDiffThresHold)
         {
             return true;
         }
@@ -142,10 +141,10 @@ public class AlralioDir2D
     {
         float dstAngle = AlralioDir2D.DirToAngle(dstDir);
         var curAngle = Mathf.Repeat(t.eulerAngles.z, 360);
-        var rad = Mathf.MoveTowardsAngle(curAngle, dstAngle, rotateSpeed * Time.deltaTime);
+        var newAngle = Mathf.MoveTowardsAngle(curAngle, dstAngle, rotateSpeed * Time.deltaTime);
         leftOrRight = Mathf.DeltaAngle(curAngle, dstAngle) > 0;
-        t.eulerAngles = new Vector3(0f, 0f, rad);
-        if (Mathf.Abs(Mathf.DeltaAngle(rad, dstAngle)) < AlralioMath.angleDiffThresHold)
+        t.eulerAngles = new Vector3(0f, 0f, newAngle);
+        if (Mathf.Abs(Mathf.DeltaAngle(newAngle, dstAngle)) < AlralioMath.angleDiffThresHold)
         {
             return true;
         }

@@ -411,17 +411,17 @@ public class AlralioLocalization
             Debug.LogError(loadFileTag + "\n" + loadTypeTag + "\n" + loadFieldTag);
         }
 
-        foreach (var o1 in m_LangDicts)
+        foreach (var typesDict in m_LangDicts)
         {
-            foreach (var o2 in o1.Values)
+            foreach (var fields in typesDict.Values)
             {
                 var keyList = new List<string>();
-                keyList.AddRange(o2.Keys);
-                foreach (var o3 in keyList)
+                keyList.AddRange(fields.Keys);
+                foreach (var fieldName in keyList)
                 {
-                    if (o2[o3].Contains("@"))
+                    if (fields[fieldName].Contains("@"))
                     {
-                        o2[o3] = SelfRefTrans(o2[o3]);
+                        fields[fieldName] = SelfRefTrans(fields[fieldName]);
                     }
                 }
             }

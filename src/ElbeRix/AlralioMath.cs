@@ -25,9 +25,9 @@ public class AlralioMath : MonoBehaviour
         return new Vector3(v.x, v.y, 0);
     }
 
-    public static Vector3 AngleToDir(float angel)
+    public static Vector3 AngleToDir(float angle)
     {
-        return new Vector3(Mathf.Cos(angel * Mathf.Deg2Rad), Mathf.Sin(angel * Mathf.Deg2Rad), 0);
+        return new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad), 0);
     }
 
     public static float DirToAngle(Vector3 dir)

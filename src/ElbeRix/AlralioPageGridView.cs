@@ -51,9 +51,9 @@ abstract public class AlralioPageGridView : MonoBehaviour
         }
     }
 
-    public void Resize(int countPerSize)
+    public void Resize(int countPerPage)
     {
-        while (itemCountPerPage < countPerSize)
+        while (itemCountPerPage < countPerPage)
         {
             var item = Instantiate(itemButtonType);
             item.transform.SetParent(viewContent[0]);
@@ -68,13 +68,13 @@ abstract public class AlralioPageGridView : MonoBehaviour
             OnGridFrameDisable(item);
             ++itemCountPerPage;
         }
-        while (itemCountPerPage > countPerSize)
+        while (itemCountPerPage > countPerPage)
         {
             Destroy(viewContent[0].GetChild(itemCountPerPage - 1).gameObject);
             Destroy(viewContent[1].GetChild(itemCountPerPage - 1).gameObject);
             --itemCountPerPage;
         }
-        itemCountPerPage = countPerSize;
+        itemCountPerPage = countPerPage;
         ReloadView(totalCount);
     }
 

@@ -7,9 +7,9 @@ using System.Text;
 class AlralioErrorLogShow : MonoBehaviour 
 {
 	void OnEnable () {
-		string folder = Application.persistentDataPath + "/error.log";
-		if(File.Exists(folder)){
-				StreamReader logRead = new StreamReader(folder, Encoding.Default);
+		string logPath = Application.persistentDataPath + "/error.log";
+		if(File.Exists(logPath)){
+				StreamReader logRead = new StreamReader(logPath, Encoding.Default);
 
 				string log = logRead.ReadToEnd();
 				if(log.Length > 20000)
@@ -22,9 +22,9 @@ class AlralioErrorLogShow : MonoBehaviour
 	}
 
 	public void Clear(){
-		string folder = Application.persistentDataPath + "/error.log";
-		if(File.Exists(folder)){
-			File.Delete(folder);
+		string logPath = Application.persistentDataPath + "/error.log";
+		if(File.Exists(logPath)){
+			File.Delete(logPath);
 		}
 		OnEnable();
 	}

@@ -44,18 +44,18 @@ class AlralioErrorMsg : MonoBehaviour
         }
     }
     void _WriteLog(string message, string stackTrace, LogType type){
-        string folder = Application.persistentDataPath + "/error.log";
+        string logPath = Application.persistentDataPath + "/error.log";
 
 		try{
-	        FileInfo fi = new FileInfo(folder);
+	        FileInfo fi = new FileInfo(logPath);
 	        if (fi.Length > 1048576){
-	            File.Delete(folder);
+	            File.Delete(logPath);
 	        }
 		}catch(Exception){
 			//ignore
 		}
 
-        FileStream fs = new FileStream(folder, FileMode.Append);
+        FileStream fs = new FileStream(logPath, FileMode.Append);
         StreamWriter sw = new StreamWriter(fs);
         //开始写入  
         sw.WriteLine(type.ToString() + " :");  

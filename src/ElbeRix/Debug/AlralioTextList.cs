@@ -41,14 +41,14 @@ public class AlralioTextList : MonoBehaviour
     }
     public static Color HexStrToColor(string hex)
     {
-        int I = int.Parse(hex, System.Globalization.NumberStyles.AllowHexSpecifier);
-        return HexToColor(I);
+        int hx = int.Parse(hex, System.Globalization.NumberStyles.AllowHexSpecifier);
+        return HexToColor(hx);
     }
 
     public static string ColorToHexStr(Color c)
     {
-        Color32 C = c;
-        return string.Format("{0:X8}", (C.r << 24) | (C.g << 16) | (C.b << 8) | C.a);
+        Color32 c32 = c;
+        return string.Format("{0:X8}", (c32.r << 24) | (c32.g << 16) | (c32.b << 8) | c32.a);
     }
 
     public string ToRichText()

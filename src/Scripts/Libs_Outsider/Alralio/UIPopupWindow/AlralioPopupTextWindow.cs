@@ -51,9 +51,9 @@ public class AlralioPopupTextWindow : MonoBehaviour {
         	if(go.GetComponent<RectTransform>())
         	{
                 //獲得點擊的按鈕的矩形區域
-                RectTransform tmp = go.GetComponent<RectTransform>();
-                position = tmp.position;
-                position.y += tmp.sizeDelta.y * 0.5f;
+                RectTransform rt = go.GetComponent<RectTransform>();
+                position = rt.position;
+                position.y += rt.sizeDelta.y * 0.5f;
             }
         	else
         	{
