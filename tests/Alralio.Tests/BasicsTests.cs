@@ -34,7 +34,7 @@ public class BasicsTests
         Assert.Equal(saved, again.value);
     }
 
-    // J16: each preference loads its default until a value is saved under its key.
+    // each preference loads its default until a value is saved under its key.
     [Fact]
     public void PreferencesSaveAndLoad()
     {
@@ -45,7 +45,7 @@ public class BasicsTests
         RoundTrip(k => new AlralioPerfFloat(k), 0.5f, 2.25f);
     }
 
-    // J17: directions (0 degrees up, counter-clockwise), turning over frames, and colours.
+    // directions (0 degrees up, counter-clockwise), turning over frames, and colours.
     [Fact]
     public void Dir2DMath()
     {
@@ -102,7 +102,7 @@ public class BasicsTests
         Assert.Equal("80808080", AlralioTextList.ColorToHexStr(new Color(0.5f, 0.5f, 0.5f, 0.5f)));
     }
 
-    // J19: errors, warnings and exceptions written to error.log and shown; the log view; the long press.
+    // errors, warnings and exceptions written to error.log and shown; the log view; the long press.
     [Fact]
     public void ErrorLogIsWrittenShownClearedAndOpened()
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 public class DebugTests
 {
-    // J18: AlralioDebug.Log and AlralioDebugMsg.LogError reach the enabled AlralioDebugMsg and its Text shows them.
+    // AlralioDebug.Log and AlralioDebugMsg.LogError reach the enabled AlralioDebugMsg and its Text shows them.
     [Fact]
     public void DebugMsgShowsLogsOnItsText()
     {

@@ -47,7 +47,7 @@ public class DialogTests
         return manager;
     }
 
-    // J8: dialogs shown, stacked and closed with their callbacks; the game paused meanwhile.
+    // dialogs shown, stacked and closed with their callbacks; the game paused meanwhile.
     [Fact]
     public void ShowsStacksAndExitsDialogs()
     {
@@ -118,7 +118,7 @@ public class DialogTests
         Assert.False(block is IPointerEnterHandler);
     }
 
-    // J9: a Yes/No message box with localized labels; Yes calls back and closes it.
+    // a Yes/No message box with localized labels; Yes calls back and closes it.
     [Fact]
     public void MessageBoxYesNoShowsLabelsAndCallsYes()
     {
@@ -147,7 +147,7 @@ public class DialogTests
         Assert.Equal("YES", Played());
     }
 
-    // J13: the current tab's page alone is shown; another tab shows its page with a click sound.
+    // the current tab's page alone is shown; another tab shows its page with a click sound.
     [Fact]
     public void MultiPageFrameChangesPages()
     {
@@ -166,7 +166,7 @@ public class DialogTests
         Assert.Equal("BUTTON_CLICK", Played());
     }
 
-    // J14: clicks with sounds, listeners and the check that sets interactable.
+    // clicks with sounds, listeners and the check that sets interactable.
     [Fact]
     public void ButtonClicksChecksAndErrors()
     {
@@ -197,7 +197,7 @@ public class DialogTests
         Assert.Equal("BUTTON_CLICK,ERROR", Played());
     }
 
-    // J15: UI sounds by id and by enum; nothing without a clip or a player.
+    // UI sounds by id and by enum; nothing without a clip or a player.
     [Fact]
     public void SoundPlayerPlaysAskedSound()
     {

@@ -61,7 +61,7 @@ public class FrameTests
         Input.touches = new[] { new Touch { phase = phase, position = new Vector2(x, y) } };
     }
 
-    // J10: a popup at a screen point, kept in its parent, closed by a touch after it has opened.
+    // a popup at a screen point, kept in its parent, closed by a touch after it has opened.
     [Fact]
     public void FixWindowShowsAtPointAndClosesOnLateTouch()
     {
@@ -118,7 +118,7 @@ public class FrameTests
         Assert.Equal(new Vector2(400, 280), AlralioPopupWindowHelper.GetPopupWorldPoint(target, new Vector2(0, -1)));
     }
 
-    // J11: a message slides in from the left, stays, slides out and is destroyed.
+    // a message slides in from the left, stays, slides out and is destroyed.
     [Fact]
     public void ScrollManagerSlidesMessagesThrough()
     {
@@ -185,7 +185,7 @@ public class FrameTests
         return grid;
     }
 
-    // J12: pages of items, slid to the next and back, reloaded, refreshed and resized.
+    // pages of items, slid to the next and back, reloaded, refreshed and resized.
     [Fact]
     public void PageGridPagesThroughItems()
     {

@@ -47,7 +47,7 @@ public class LocalizationTests
         Scene.Clear();
     }
 
-    // J6: the tables loaded, looked up, formatted and transformed.
+    // the tables loaded, looked up, formatted and transformed.
     [Fact]
     public void LooksUpAndFormatsTexts()
     {
@@ -114,7 +114,7 @@ public class LocalizationTests
         return t;
     }
 
-    // J7: Text and TextMesh show their localized text, with the font and size of the language.
+    // Text and TextMesh show their localized text, with the font and size of the language.
     [Fact]
     public void LocalizesTextAndTextMesh()
     {

@@ -71,7 +71,7 @@ public class XmlTests : IDisposable
         return path;
     }
 
-    // J1: a save in a slot, encrypted with its clear copy, found, listed, loaded and deleted.
+    // a save in a slot, encrypted with its clear copy, found, listed, loaded and deleted.
     [Fact]
     public void SavesEncryptedInSlotAndLoadsBack()
     {
@@ -95,7 +95,7 @@ public class XmlTests : IDisposable
         Assert.Empty(Directory.GetFiles(root + "/persistent/slot1/maps"));
     }
 
-    // J1: without encryption the data path holds the clear file, and it is found and loaded.
+    // without encryption the data path holds the clear file, and it is found and loaded.
     [Fact]
     public void SavesClearTextWithoutEncryption()
     {
@@ -119,7 +119,7 @@ public class XmlTests : IDisposable
         Assert.Contains(Scene.log, l => l.StartsWith("Error: Load ") && l.Contains("none.d failed"));
     }
 
-    // J2: documents from Resources (the default), StreamingAssets and the data files.
+    // documents from Resources (the default), StreamingAssets and the data files.
     [Fact]
     public void ReadsDocumentsFromAssets()
     {
@@ -143,7 +143,7 @@ public class XmlTests : IDisposable
         Assert.Equal("c", AlralioXmlLoad.LoadFromAsset_StreamingAssets("Levels/c").DocumentElement.GetAttribute("n"));
     }
 
-    // J3: a typed object saved and loaded in the save and data paths, either encryption setting.
+    // a typed object saved and loaded in the save and data paths, either encryption setting.
     [Fact]
     public void SerializesTypedObjects()
     {
@@ -177,7 +177,7 @@ public class XmlTests : IDisposable
         Assert.Contains(Scene.log, l => l.StartsWith("Error: [") && l.Contains("broken.d]Deserialize"));
     }
 
-    // J4: the dictionaries in the format at the top of AlralioXmlDictionary.cs, and back.
+    // the dictionaries in the format at the top of AlralioXmlDictionary.cs, and back.
     [Fact]
     public void DictionariesRoundTripThroughXmlSerializer()
     {
@@ -218,7 +218,7 @@ public class XmlTests : IDisposable
         return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
     }
 
-    // J5: the attribute readers and their defaults.
+    // the attribute readers and their defaults.
     [Fact]
     public void ReadsAttributesWithDefaults()
     {
